@@ -166,6 +166,7 @@ namespace Tests
 
             Assert.Equal(new byte[] { 4, 5 }, midas.AS_GetRecords("dspEmpresas", -1, out recsOut, 0, null, ref param, ref ownerData));
             Assert.Equal(2, recsOut);
+            Assert.Equal("5", ownerData);
             Assert.Equal("", param);
         }
 

@@ -137,6 +137,7 @@ namespace AppServer
         {
             byte[] packet = Provider(ProviderName);
             RecsOut = packet.Length;
+            OwnerData = string.Join(",", Params);
             return packet;
         }
 
