@@ -35,8 +35,10 @@ namespace KNmPadefBD
         #region "GenericCOMInterface"
 
         /// <summary>
-        /// Connection or timeout failures rebuild the channel, log in again and retry once. A
-        /// failure during the retry is not caught here and reaches the COM caller unwrapped.
+        /// Connection or timeout failures rebuild the channel and log in again. Only a connection
+        /// failure retries once; a failure during the retry is not caught here and reaches the COM
+        /// caller unwrapped. A timeout is not retried, as the server may already have applied the
+        /// delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -78,20 +80,11 @@ namespace KNmPadefBD
                     return retObj;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
 
-                retObj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (retObj == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return retObj;
-                }
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -539,9 +532,9 @@ namespace KNmPadefBD
         }
 
         /// <summary>
-        /// Like AS_ApplyUpdates, this reconnects and reruns the SQL once after a connection or
-        /// timeout failure. pDataIN is cast again in each handler because the first cast is scoped
-        /// to the try block.
+        /// Like AS_ApplyUpdates, this reconnects after a connection or timeout failure and reruns
+        /// the SQL once only after a connection failure. pDataIN is cast again in the handler
+        /// because the first cast is scoped to the try block.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -572,18 +565,11 @@ namespace KNmPadefBD
 
                 return retorno;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
 
-                object[] dataIn = (object[])pDataIN;
-                object[] dataOuT;
-
-                int retorno = com.EjecutarSQL(dataIn, out dataOuT, out pStError);
-                pDataOUT = dataOuT;
-
-                return retorno;
-
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -230,18 +230,24 @@ namespace Tests
         {
             IKNmPadef sql = Connect();
             Midas.IAppServer midas = (Midas.IAppServer)Connect();
+            Midas.IAppServer updates = (Midas.IAppServer)Connect();
             IKNmPadef generic = Connect();
             IKNmPadef refused = Connect("ana", "");
             host.Close();
             host = AppServer.AppServer.Open(port);
             object dataOut;
             string stError;
+            int errorCount;
+            object ownerData = "x";
 
+            // Under Mono the first call on an old channel times out, and a timed-out update or
+            // statement is not sent again: the server may already have applied it.
+            Assert.Contains(Idle, Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("dspEmpresas", new byte[] { 9 }, 0, out errorCount, ref ownerData)).Message);
+            Assert.Contains(Idle, Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "select 2" }, out dataOut, out stError)).Message);
             Assert.Equal(0, sql.EjecutarSQL(new object[] { "select 2" }, out dataOut, out stError));
             Assert.Equal(new object[] { "select 2" }, (object[])dataOut);
             int recsOut;
             object param = DBNull.Value;
-            object ownerData = "x";
             Assert.Equal(new byte[] { 4, 5 }, midas.AS_GetRecords("dspEmpresas", -1, out recsOut, 0, "", ref param, ref ownerData));
             Assert.Contains(Idle, Assert.Throws<COMException>(() => generic.Generic(new object[] { "a" }, out dataOut)).Message);
             Assert.Equal("User and password are required", Assert.Throws<COMException>(() => refused.EjecutarSQL(new object[] { "select 3" }, out dataOut, out stError)).Message);
