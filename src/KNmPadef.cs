@@ -609,12 +609,15 @@ namespace KNmPadefBD
 
         /// <summary>
         /// Stores both values for later reconnects and replaces the channel. The previous channel
-        /// is not closed here.
+        /// is aborted here, as it may be faulted or its server gone.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
 
             // The meaning of valueA and valueB is defined by ServiceWrapper.
             com = new ServiceWrapper<IKNmPadefWCF>(valueA, valueB).Channel;
