@@ -29,8 +29,8 @@ namespace KNmPadefBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         #region "GenericCOMInterface"
 
@@ -596,7 +596,7 @@ namespace KNmPadefBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // ProgramLogin catches its own connection failures and returns 0, and 0 is not treated
             // as a failure here. So a reconnect that cannot reach the server continues to the
@@ -611,16 +611,16 @@ namespace KNmPadefBD
         /// Stores both values for later reconnects and replaces the channel. The previous channel
         /// is aborted here, as it may be faulted or its server gone.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
 
-            // The meaning of valueA and valueB is defined by ServiceWrapper.
-            com = new ServiceWrapper<IKNmPadefWCF>(valueA, valueB).Channel;
+            // ServiceWrapper builds the net.tcp address from host and port.
+            com = new ServiceWrapper<IKNmPadefWCF>(host, port).Channel;
         }
 
         public void Dispose()
