@@ -483,8 +483,7 @@ namespace KNmPadefBD
             try
             {
                 object[] dataIn = (object[])pDataIN;
-                int retorno = com.GenerarRMT(dataIn);
-                return retorno;
+                return com.GenerarRMT(dataIn);
 
             }
             catch (System.ServiceModel.FaultException rEx)
